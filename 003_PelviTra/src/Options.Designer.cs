@@ -1,0 +1,4 @@
+namespace PelviTra {
+  public partial class Options {
+  }
+}
