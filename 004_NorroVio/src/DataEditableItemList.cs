@@ -195,7 +195,7 @@ namespace NorroVio
                 pTable.Rows.Remove(dr);
             }
 
-            int iRow = 0;
+            int iRow = -1;
             Dictionary<string, PropertyInfo> Works = new Dictionary<string, PropertyInfo>();
             if (this.Count > 0)
             {
@@ -244,9 +244,9 @@ namespace NorroVio
                     }
                     DataRow dr = pTable.NewRow();
                     dr.ItemArray = ar.ToArray();
-                    // Inserting at iRow places a new item right before the previously handled
-                    // row's position; for the first item that is row 0.
-                    pTable.Rows.InsertAt(dr, iRow);
+                    // A new item goes right after the previously handled item's row; for the first
+                    // item that is row 0.
+                    pTable.Rows.InsertAt(dr, iRow + 1);
                     iRow = pTable.Rows.IndexOf(dr);
                 }
             }
