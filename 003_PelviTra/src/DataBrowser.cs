@@ -63,9 +63,7 @@ namespace PelviTra
             // the table's columns.
             foreach (DataBrowserColumn col in Controller.Columns)
             {
-                GridColumn gcol = gridView1.Columns.AddField(col.Name);
-                gcol.Caption = col.Caption;
-                gcol.Visible = true;
+                col.AddColumn(gridView1);
             }
 
             this.SetOrRefreshDataSource();
