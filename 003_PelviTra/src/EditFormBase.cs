@@ -28,8 +28,9 @@ namespace PelviTra
         {
             DataItem = pDataItem;
 
-            btnOK = new SimpleButton { Text = "OK", Size = new Size(75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
-            btnCancel = new SimpleButton { Text = "Cancel", Size = new Size(75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
+            // The buttons come last in the tab order, after the fields a derived form adds.
+            btnOK = new SimpleButton { Text = "OK", Size = new Size(75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, TabIndex = 1000 };
+            btnCancel = new SimpleButton { Text = "Cancel", Size = new Size(75, 23), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, TabIndex = 1001, DialogResult = DialogResult.Cancel };
             btnOK.Location = new Point(ClientSize.Width - 168, ClientSize.Height - 35);
             btnCancel.Location = new Point(ClientSize.Width - 87, ClientSize.Height - 35);
             btnOK.Click += new EventHandler(btnOK_Click);

@@ -38,6 +38,16 @@ namespace NorroVio
             _Key.SetValue(pName, pValue, RegistryValueKind.DWord);
         }
 
+        public string GetStringValue(string pName, string pDefault)
+        {
+            return System.Convert.ToString(_Key.GetValue(pName, pDefault));
+        }
+
+        public void SetStringValue(string pName, string pValue)
+        {
+            _Key.SetValue(pName, pValue, RegistryValueKind.String);
+        }
+
         public bool GetBoolValue(string pName, bool pDefault)
         {
             return 0 != GetIntValue(pName, pDefault ? 1 : 0);

@@ -32,6 +32,10 @@ namespace DevExpress.XtraEditors
 
     public class LabelControl : Label
     {
+        public LabelControl()
+        {
+            AutoSize = true;
+        }
     }
 
     public class CheckEdit : CheckBox

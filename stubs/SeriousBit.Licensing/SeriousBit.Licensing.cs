@@ -14,6 +14,11 @@ namespace SeriousBit.Licensing
         {
         }
 
+        public bool IsValid(string pSerial)
+        {
+            return false;
+        }
+
         public string GetInfo(string pSerial)
         {
             return "";
