@@ -80,6 +80,7 @@ namespace DraneRa
             switch ((ResourceType)dr.GetInt32("iType"))
             {
                 case ResourceType.TCPSocket: return new ResourceTCPSocket(dr);
+                case ResourceType.Service: return new ResourceService(dr);
             }
             return new Resource(dr);
         }
