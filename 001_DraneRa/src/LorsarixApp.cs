@@ -57,7 +57,7 @@ namespace DraneRa
             pCallback?.TriggerCallback("Ready");
         }
 
-        public static string GetSchema()
+        private static string GetSchema()
         {
             using (StreamReader sr = new StreamReader(typeof(LorsarixApp).Assembly.GetManifestResourceStream("DraneRa.LorsarixSchema.xml")))
             {

@@ -50,8 +50,6 @@ namespace DevExpress.XtraEditors
         private object _EditValue;
         private bool _bSettingText;
 
-        public event EventHandler EditValueChanged;
-
         public virtual object EditValue
         {
             get { return _EditValue; }
@@ -86,7 +84,6 @@ namespace DevExpress.XtraEditors
 
         protected virtual void OnEditValueChanged()
         {
-            EditValueChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -161,7 +158,6 @@ namespace DevExpress.XtraEditors
 
         protected override void OnEditValueChanged()
         {
-            base.OnEditValueChanged();
             SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
 

@@ -36,15 +36,16 @@ public class BrowserTests
 
             Ui.Focus(b.grdDataBrowser, 1);
             ThingForm.Rename("BETA");
-            b.btnEdit.PerformClick();
+            Ui.Raise(b.grdDataBrowser, "OnKeyDown", new KeyEventArgs(Keys.Return));
             Assert.Equal("BETA", b.grdDataBrowser.Rows[1].Cells[0].Value);
 
             Ui.Focus(b.grdDataBrowser, 0);
             Ui.Answer("No");
             b.btnDelete.PerformClick();
             Assert.Equal(3, list.Count);
+            Ui.Focus(b.grdDataBrowser, 0);
             Ui.Answer("Yes", said);
-            b.btnDelete.PerformClick();
+            Ui.Raise(b.grdDataBrowser, "OnKeyDown", new KeyEventArgs(Keys.Delete));
             Assert.Equal(new[] { "BETA", "gamma" }, GridNames(b.grdDataBrowser));
             Assert.True(b.btnDelete.Enabled);
             b.Close();
@@ -85,7 +86,7 @@ public class BrowserTests
 
             Ui.Focus(b.grdData, 0);
             ThingForm.Rename("Big bolt");
-            b.btnModify.PerformClick();
+            Ui.Raise(b.grdData, "OnCellDoubleClick", new DataGridViewCellEventArgs(0, 0));
             Assert.Equal("Big bolt", b.grdData.Rows[0].Cells[0].Value);
 
             Ui.Focus(b.grdData, 2);

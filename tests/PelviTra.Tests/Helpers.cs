@@ -133,6 +133,10 @@ public static class Ui
 
     public static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(All(x)));
 
+    // What a key press or a double-click on the grid raises.
+    public static void Raise(DataGridView grid, string pMethod, EventArgs e) =>
+        grid.GetType().GetMethod(pMethod, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(grid, new object[] { e });
+
     public static void Focus(DataGridView grid, int row) => grid.CurrentCell = grid.Rows[row].Cells.Cast<DataGridViewCell>().First(x => x.Visible);
 
     public static BRASATECApp NewApp()
