@@ -77,6 +77,18 @@ namespace DevExpress.XtraEditors
             base.OnTextChanged(e);
         }
 
+        /// <summary>
+        /// The value as a date: a typed text is read as one, and anything else is DateTime.MinValue.
+        /// </summary>
+        protected DateTime ValueAsDateTime
+        {
+            get
+            {
+                DateTime dValue;
+                return EditValue is DateTime ? (DateTime)EditValue : DateTime.TryParse(Convert.ToString(EditValue), out dValue) ? dValue : DateTime.MinValue;
+            }
+        }
+
         protected virtual string DisplayText(object pValue)
         {
             return null == pValue ? "" : pValue.ToString();
@@ -108,7 +120,7 @@ namespace DevExpress.XtraEditors
     {
         public DateTime DateTime
         {
-            get { return EditValue is DateTime ? (DateTime)EditValue : DateTime.MinValue; }
+            get { return ValueAsDateTime; }
             set { EditValue = value; }
         }
     }
@@ -117,7 +129,7 @@ namespace DevExpress.XtraEditors
     {
         public DateTime Time
         {
-            get { return EditValue is DateTime ? (DateTime)EditValue : DateTime.MinValue; }
+            get { return ValueAsDateTime; }
             set { EditValue = value; }
         }
     }
