@@ -221,12 +221,5 @@ namespace DevExpress.XtraEditors.Controls
 
     public class ComboBoxItemCollection : List<object>
     {
-        public void AddRange(System.Collections.IEnumerable pItems)
-        {
-            foreach (object o in pItems)
-            {
-                Add(o);
-            }
-        }
     }
 }
