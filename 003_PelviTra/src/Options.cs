@@ -516,6 +516,7 @@ namespace PelviTra {
       this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
       this.Text = "Options";
       this.Load += new System.EventHandler(this.Options_Load);
+      this.Paint += new System.Windows.Forms.PaintEventHandler(this.Options_Paint);
       ((System.ComponentModel.ISupportInitialize)(this.PropertyTree)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.OptionsTabs)).EndInit();
       this.OptionsTabs.ResumeLayout(false);

@@ -1,12 +1,13 @@
 // Stand-in for DevExpress XtraReports (not served): a plain renderer. A report holds bands, a band
 // holds its controls, and Print raises each band's BeforePrint in page order and writes the text
-// of its visible controls, one line each.
+// of its visible controls, one line each, in their place: top to bottom, then left to right.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
+using System.Linq;
 using DevExpress.Utils;
 using DevExpress.XtraPrinting;
 
@@ -87,7 +88,7 @@ namespace DevExpress.XtraReports.UI
         internal void Print(TextWriter pOutput)
         {
             BeforePrint?.Invoke(this, new PrintEventArgs());
-            foreach (XRControl control in Controls)
+            foreach (XRControl control in Controls.OrderBy(c => c.LocationFloat.Y).ThenBy(c => c.LocationFloat.X))
             {
                 if (control.Visible && !string.IsNullOrEmpty(control.Text))
                 {

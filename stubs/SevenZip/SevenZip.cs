@@ -48,8 +48,15 @@ namespace SevenZip.Compression.LZMA
             _Properties = properties;
         }
 
+        /// <summary>
+        /// Decodes outSize bytes from inStream into outStream; an out size of 0 writes nothing.
+        /// </summary>
         public void Code(Stream inStream, Stream outStream, long inSize, long outSize, ICodeProgress progress)
         {
+            if (outSize == 0)
+            {
+                return;
+            }
             using (LzmaStream lzma = new LzmaStream(_Properties, inStream, inSize, outSize))
             {
                 lzma.CopyTo(outStream);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -74,8 +75,8 @@ public class AppTests
         report = new DatedReport { dStart = new DateTime(2026, 1, 2), dEnd = new DateTime(2026, 1, 9) };
         StringWriter dated = new StringWriter();
         report.Print(dated);
-        Assert.Contains("Start:", dated.ToString());
-        Assert.Contains(new DateTime(2026, 1, 9).ToString("d"), dated.ToString());
+        Assert.Equal(new[] { "Start:", new DateTime(2026, 1, 2).ToString("d"), "Uptime", "End:", new DateTime(2026, 1, 9).ToString("d") },
+            dated.ToString().Split('\n').Take(5).Select(l => l.Trim()));
     }
 }
 

@@ -28,6 +28,13 @@ public class LibTests
         MemoryStream restored = new MemoryStream();
         Compress.DeCompressStream(packed, restored, null);
         Assert.Equal(data, restored.ToArray());
+
+        packed = new MemoryStream();
+        Compress.CompressStream(new MemoryStream(), packed, null);
+        packed.Position = 0;
+        restored = new MemoryStream();
+        Compress.DeCompressStream(packed, restored, null);
+        Assert.Equal(0, restored.Length);
         Assert.Throws<Exception>(() => Compress.GetDecompressedSize(new MemoryStream(new byte[7])));
     }
 

@@ -68,6 +68,11 @@ public class DialogTests
             tree.SetFocusedNode(tree.Nodes[1].Nodes[0]);
             Assert.Same(f.page, f.Tabs.SelectedTabPage);
             Assert.Equal(DevExpress.Utils.DefaultBoolean.False, f.Tabs.ShowTabHeader);
+            using (Bitmap shot = new Bitmap(f.ClientSize.Width, f.ClientSize.Height))
+            {
+                f.DrawToBitmap(shot, new Rectangle(Point.Empty, shot.Size));
+                Assert.Equal(Color.DarkGray.ToArgb(), shot.GetPixel(f.Tabs.Left + 10, f.Tabs.Bottom).ToArgb());
+            }
 
             Assert.Equal("probe", f.text.Text);
             Assert.True(f.check.Checked);
