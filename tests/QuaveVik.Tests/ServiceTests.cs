@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -100,6 +101,9 @@ public class ServiceTests
         try { ServiceCommunicator.Register(); }
         finally { Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Dorlania Software\Lorsarix", true).DeleteValue("Service TCP Port"); }
         ICommunicatorInterface remote = Client(port);
+        foreach (IPAddress other in NetworkInterface.GetAllNetworkInterfaces().SelectMany(n => n.GetIPProperties().UnicastAddresses).Select(u => u.Address)
+            .Where(a => a.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(a)))
+            Assert.Throws<SocketException>(() => new TcpClient().Connect(other, port));
 
         Resource up = Socket(Serve(s => { }));
         ResourceCheckResult ok = remote.TestResource(ref up);

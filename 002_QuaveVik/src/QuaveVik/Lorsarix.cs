@@ -61,9 +61,10 @@ namespace QuaveVik
                 //
                 LorsarixLog.Write("Lorsarix Service already running!");
                 LorsarixLog.WriteToEventLog("Lorsarix Service already running!");
-                // ExitCode is reported to the service controller when the service stops. OnStart
-                // still returns normally here, without starting the engine.
+                // ExitCode is reported to the service controller when the service stops. The
+                // exception fails the start, so this instance stops without starting the engine.
                 this.ExitCode = 1;
+                throw new InvalidOperationException("Lorsarix Service already running!");
             }
 
             LorsarixLog.Write("Lorsarix Service Started");
@@ -92,15 +93,17 @@ namespace QuaveVik
                 //
                 try
                 {
-                    // ReleaseMutex throws when the calling thread does not own the mutex, as after
-                    // a timed-out wait in OnStart. That exception is swallowed so the rest of the
-                    // stop still runs and logs.
+                    // ReleaseMutex throws when the calling thread does not own the mutex, as when
+                    // OnStop runs on another thread than OnStart. That exception is swallowed so
+                    // the rest of the stop still runs and logs.
                     _ServiceMutex.ReleaseMutex();
                 }
                 catch (Exception )
                 {
                     // Just binning the exception, this can happen if the service failed to load
                 }
+                // Closing the handle frees the name for the next instance either way.
+                _ServiceMutex.Close();
             }
             catch (Exception theException)
             {
@@ -281,102 +284,114 @@ namespace QuaveVik
                 // single pass can take longer when the resource query or a cleanup Join is slow.
                 while (!_StopEvent.WaitOne(1000, false))
                 {
-                    // Starting at DateTime.MinValue makes the first pass check the licence at
-                    // once. After that the licence is rechecked every 15 seconds, not on every
-                    // pass.
-                    if (System.DateTime.Now.Subtract(LastLicenseCheckTime).TotalSeconds >= 15)
+                    try
                     {
-                        InvalidLicense = !this.LorsarixApp.License.IsValid;
-                        ExceededResources = false;
-                        LastLicenseCheckTime = System.DateTime.Now;
-                    }
-
-                    if (InvalidLicense)
-                    {
-                        //
-                        // Log this message every minute
-                        //
-                        if (System.DateTime.Now.Subtract(LastLicenseLogTime).TotalMinutes >= 1)
+                        // Starting at DateTime.MinValue makes the first pass check the licence at
+                        // once. After that the licence is rechecked every 15 seconds, not on every
+                        // pass.
+                        if (System.DateTime.Now.Subtract(LastLicenseCheckTime).TotalSeconds >= 15)
                         {
-                            if (InvalidSQLLicense)
-                            {
-                                LorsarixLog.Write("PollingEngine:EngineThread() - Logging Invalid SQL module License");
-                                LorsarixLog.WriteToEventLog("Invalid or absent SQL Module License detected. Lorsarix is no longer polling your resources until a valid SQL module license is entered.");
-                            }
-                            else
-                            {
-                                LorsarixLog.Write("PollingEngine:EngineThread() - Logging Invalid License");
-                                LorsarixLog.WriteToEventLog("Invalid or expired License detected. Lorsarix is no longer polling your resources until a valid license is entered.");
-                            }
-                            LastLicenseLogTime = System.DateTime.Now;
+                            InvalidLicense = !this.LorsarixApp.License.IsValid;
+                            ExceededResources = false;
+                            LastLicenseCheckTime = System.DateTime.Now;
                         }
-                    }
-                    else if (ExceededResources)
-                    {
-                        //
-                        // Log this message every minute
-                        //
-                        if (System.DateTime.Now.Subtract(LastLicenseLogTime).TotalMinutes >= 1)
-                        {
-                            LorsarixLog.Write("PollingEngine:EngineThread() - Logging Exceeded Resources");
-                            LorsarixLog.WriteToEventLog("Licensed resource count has been exceeded. Lorsarix is no longer polling your resources until a valid license is entered or an appropriate number of resources are deleted.");
-                            LastLicenseLogTime = System.DateTime.Now;
-                        }
-                    }
-                    else
-                    {
-                        LorsarixLog.Write("PollingEngine:EngineThread() - Pumping Queue");
 
-                        //
-                        // Pump the queue
-                        //
-                        int CheckCount = 0;
-                        ResourceList theCheckList = ResourceList.GetResourcesThatNeedToBeChecked();
-
-                        //
-                        // Queue all the Resources that need to be checked
-                        //
-                        foreach( Resource theResource in theCheckList)
+                        if (InvalidLicense)
                         {
                             //
-                            // Only queue up if not already there
+                            // Log this message every minute
                             //
-                            if( this.ResourceThreadPool.ResourceAlreadyInQueueOrPool(theResource) == false )
+                            if (System.DateTime.Now.Subtract(LastLicenseLogTime).TotalMinutes >= 1)
                             {
-                                LorsarixLog.Write("EngineThread - Adding Resource to queue[name={0}, ID={1}", theResource.Name, theResource.ID);
-
-                                this.ResourceThreadPool.QueueWorkItem(new WaitCallback(TestResourceThread),
-                                    new TestResourceParams(theResource));
-
-                                CheckCount++;
-                            }
-                        }
-                        LorsarixLog.Write("EngineThread - {0} Resources queued", CheckCount);
-
-                        //
-                        // Start Cleanup at first run of app, then every hour
-                        //
-                        if (System.DateTime.Now.Subtract(LastCleanupTime).TotalHours >= 1)
-                        {
-                            // A cleanup still running after an hour is aborted and joined before
-                            // the next one starts. This keeps at most one cleanup thread alive.
-                            if (theCleanupThread != null)
-                            {
-                                if (theCleanupThread.IsAlive)
+                                if (InvalidSQLLicense)
                                 {
-                                    theCleanupThread.Abort();
-                                    theCleanupThread.Join();
+                                    LorsarixLog.Write("PollingEngine:EngineThread() - Logging Invalid SQL module License");
+                                    LorsarixLog.WriteToEventLog("Invalid or absent SQL Module License detected. Lorsarix is no longer polling your resources until a valid SQL module license is entered.");
                                 }
-                                theCleanupThread = null;
+                                else
+                                {
+                                    LorsarixLog.Write("PollingEngine:EngineThread() - Logging Invalid License");
+                                    LorsarixLog.WriteToEventLog("Invalid or expired License detected. Lorsarix is no longer polling your resources until a valid license is entered.");
+                                }
+                                LastLicenseLogTime = System.DateTime.Now;
                             }
+                        }
+                        else if (ExceededResources)
+                        {
+                            //
+                            // Log this message every minute
+                            //
+                            if (System.DateTime.Now.Subtract(LastLicenseLogTime).TotalMinutes >= 1)
+                            {
+                                LorsarixLog.Write("PollingEngine:EngineThread() - Logging Exceeded Resources");
+                                LorsarixLog.WriteToEventLog("Licensed resource count has been exceeded. Lorsarix is no longer polling your resources until a valid license is entered or an appropriate number of resources are deleted.");
+                                LastLicenseLogTime = System.DateTime.Now;
+                            }
+                        }
+                        else
+                        {
+                            LorsarixLog.Write("PollingEngine:EngineThread() - Pumping Queue");
 
                             //
-                            // Create a new Cleanup thread in order to clean up database
+                            // Pump the queue
                             //
-                            theCleanupThread = new Thread(new ThreadStart(CleanupThread));
-                            theCleanupThread.Start();
-                            LastCleanupTime = System.DateTime.Now;
+                            int CheckCount = 0;
+                            ResourceList theCheckList = ResourceList.GetResourcesThatNeedToBeChecked();
+
+                            //
+                            // Queue all the Resources that need to be checked
+                            //
+                            foreach( Resource theResource in theCheckList)
+                            {
+                                //
+                                // Only queue up if not already there
+                                //
+                                if( this.ResourceThreadPool.ResourceAlreadyInQueueOrPool(theResource) == false )
+                                {
+                                    LorsarixLog.Write("EngineThread - Adding Resource to queue[name={0}, ID={1}", theResource.Name, theResource.ID);
+
+                                    this.ResourceThreadPool.QueueWorkItem(new WaitCallback(TestResourceThread),
+                                        new TestResourceParams(theResource));
+
+                                    CheckCount++;
+                                }
+                            }
+                            LorsarixLog.Write("EngineThread - {0} Resources queued", CheckCount);
+
+                            //
+                            // Start Cleanup at first run of app, then every hour
+                            //
+                            if (System.DateTime.Now.Subtract(LastCleanupTime).TotalHours >= 1)
+                            {
+                                // A cleanup still running after an hour is aborted and joined before
+                                // the next one starts. This keeps at most one cleanup thread alive.
+                                if (theCleanupThread != null)
+                                {
+                                    if (theCleanupThread.IsAlive)
+                                    {
+                                        theCleanupThread.Abort();
+                                        theCleanupThread.Join();
+                                    }
+                                    theCleanupThread = null;
+                                }
+
+                                //
+                                // Create a new Cleanup thread in order to clean up database
+                                //
+                                theCleanupThread = new Thread(new ThreadStart(CleanupThread));
+                                theCleanupThread.Start();
+                                LastCleanupTime = System.DateTime.Now;
+                            }
                         }
+                    }
+                    catch (ThreadAbortException anException)
+                    {
+                        throw anException;
+                    }
+                    catch (System.Exception theErr)
+                    {
+                        // One failed pass, such as a failed resource query, is logged and the loop polls again.
+                        LorsarixLog.Write("ERROR! EngineThread pass Exception!: {0}", theErr.Message);
                     }
                 }
 

@@ -24,8 +24,11 @@ namespace QuaveVik
       // Get the .NET Remoting mechanism to expose the ServiceCommunicator class
       RemotingConfiguration.RegisterWellKnownServiceType(typeof(ServiceCommunicator), "ServiceCommunicator", WellKnownObjectMode.Singleton);
 
-      // Get .NET Remoting to set a port for our use
-      TcpChannel channel = new TcpChannel(((LorsarixApp)LorsarixApp.GetInstance()).ral.GetIntValue("Service TCP Port", 12344));
+      // Get .NET Remoting to set a port for our use; the GUI runs on this machine, so remote requests are refused
+      System.Collections.IDictionary properties = new System.Collections.Hashtable();
+      properties["port"] = ((LorsarixApp)LorsarixApp.GetInstance()).ral.GetIntValue("Service TCP Port", 12344);
+      properties["rejectRemoteRequests"] = true;
+      TcpChannel channel = new TcpChannel(properties, null, null);
       ChannelServices.RegisterChannel(channel, false);
     }
 
@@ -376,8 +379,11 @@ namespace QuaveVik
                       LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - source found using aggressive detection:{0}", entry.ProviderName);
                       listStrings.Add(entry.ProviderName);
                     }
+                    entry.Dispose();
                   } //for each event log entry
                   LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - done iterating event log entries");
+                  reader.Dispose();
+                  session.Dispose();
 
                   break;
                 case EventLogTester.EventLogMethod.Pre_Vista:
@@ -411,6 +417,10 @@ namespace QuaveVik
               }
             }
           }
+        }
+        if (pMachineName.Trim().Length > 0)
+        {
+          key.Close();
         }
         impersonate.UnLock();
       }
