@@ -11,7 +11,7 @@ namespace NorroVio
 
 		public static string Encrypt(string PlainTextString) 
 		{		
-			byte[] buffer = new ASCIIEncoding().GetBytes(PlainTextString);
+			byte[] buffer = new UTF8Encoding().GetBytes(PlainTextString);
 			
 			TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
 			ICryptoTransform encryptor = des.CreateEncryptor(key, init);
@@ -29,7 +29,7 @@ namespace NorroVio
 			TripleDESCryptoServiceProvider des = new TripleDESCryptoServiceProvider();
 			ICryptoTransform decrypter = des.CreateDecryptor(key, init);
 
-			return new ASCIIEncoding().GetString(decrypter.TransformFinalBlock(buffer, 0, buffer.Length));
+			return new UTF8Encoding().GetString(decrypter.TransformFinalBlock(buffer, 0, buffer.Length));
 		}
 	}
 }

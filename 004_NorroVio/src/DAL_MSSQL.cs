@@ -141,8 +141,9 @@ namespace NorroVio
         {
             using (DALCommand cmd = pConn.CreateCommand())
             {
-                cmd.CommandText = SanitizeQuery("SELECT 1 FROM sysindexes WHERE name=@IndexName");
+                cmd.CommandText = SanitizeQuery("SELECT 1 FROM sysindexes WHERE name=@IndexName AND id=OBJECT_ID(@TableName)");
                 cmd.AddParamWithValue("@IndexName", pIndexName);
+                cmd.AddParamWithValue("@TableName", pTableName);
                 return (cmd.ExecuteScalarExists());
             }
         }

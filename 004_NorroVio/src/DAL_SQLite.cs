@@ -79,8 +79,11 @@ namespace NorroVio
                 // one opened under different conditions.
                 CloseDatabase();
                 using(DALConnection conn=this.ConnectDB())
+                using(DALCommand cmd= conn.CreateCommand())
                 {
-                    DALCommand cmd= conn.CreateCommand();
+                    // A scratch table left by an earlier failed test is dropped first.
+                    cmd.CommandText="DROP TABLE IF EXISTS TestWriteAccess";
+                    cmd.ExecuteNonQuery();
                     cmd.CommandText="CREATE TABLE TestWriteAccess (test int)";
 		            cmd.ExecuteNonQuery();
                     cmd.CommandText="INSERT INTO TestWriteAccess values(123)";
@@ -242,6 +245,7 @@ namespace NorroVio
                 cmd.CommandText = "pragma table_info(" + strTable + ")";
                 var fieldsDef = new System.Collections.Generic.List<string>();
                 var fieldsDest = new System.Collections.Generic.List<string>();
+                var fieldsKey = new System.Collections.Generic.SortedList<int, string>();
                 using (DALDataReader rs = cmd.ExecuteReader())
                 {
                     while (rs.Read())
@@ -260,13 +264,18 @@ namespace NorroVio
                             {
                                 field += string.Format(" DEFAULT({0})", rs.GetString("dflt_value"));
                             }
-                            if (rs.GetBoolean("pk"))
+                            if (rs.GetInt32("pk") > 0)
                             {
-                                field += " PRIMARY KEY ";
+                                fieldsKey.Add(rs.GetInt32("pk"), rs.GetString("name"));
                             }
                             fieldsDef.Add(field);
                         }
                     }
+                }
+                // One PRIMARY KEY clause holds every key column, in key order.
+                if (fieldsKey.Count > 0)
+                {
+                    fieldsDef.Add(string.Format("PRIMARY KEY ({0})", string.Join(",", fieldsKey.Values)));
                 }
 
                 // The rebuilt table keeps only column type, NOT NULL, default and primary key;

@@ -58,7 +58,13 @@ namespace NorroVio
                 }
             }
 
-            if (bCreateKey)
+            rhSoftware.Close();
+
+            // With no company key (no rights to create it) there is no product key either, and
+            // values read give their defaults.
+            if (_CompanyKey == null)
+                _ProductKey = null;
+            else if (bCreateKey)
                 _ProductKey = _CompanyKey.CreateSubKey(_ProductName);
             else
                 _ProductKey = _CompanyKey.OpenSubKey(_ProductName, true);

@@ -30,7 +30,7 @@ namespace NorroVio
 
         public int GetIntValue(string pName, int pDefault)
         {
-            return System.Convert.ToInt32(_Key.GetValue(pName, pDefault));
+            return System.Convert.ToInt32(_Key == null ? pDefault : _Key.GetValue(pName, pDefault));
         }
 
         public void SetIntValue(string pName, int pValue)
@@ -40,7 +40,7 @@ namespace NorroVio
 
         public string GetStringValue(string pName, string pDefault)
         {
-            return System.Convert.ToString(_Key.GetValue(pName, pDefault));
+            return System.Convert.ToString(_Key == null ? pDefault : _Key.GetValue(pName, pDefault));
         }
 
         public void SetStringValue(string pName, string pValue)

@@ -507,14 +507,14 @@ namespace NorroVio
             _xmlSchema.LoadXml(pSchema);
         }
 
-        public void UpdateFromWithSchema(bool pExistingFilesOnly = false)
+        public string UpdateFromWithSchema(bool pExistingFilesOnly = false)
         {
-            _FromDAL.UpdateDatabase(_xmlSchema.OuterXml, pExistingFilesOnly);
+            return _FromDAL.UpdateDatabase(_xmlSchema.OuterXml, pExistingFilesOnly);
         }
 
-        public void UpdateToWithSchema(bool pExistingFilesOnly = false)
+        public string UpdateToWithSchema(bool pExistingFilesOnly = false)
         {
-            _ToDAL.UpdateDatabase(_xmlSchema.OuterXml, pExistingFilesOnly);
+            return _ToDAL.UpdateDatabase(_xmlSchema.OuterXml, pExistingFilesOnly);
         }
 
         private XmlElement GetXMLTableEntry(string pTableName)
@@ -550,22 +550,33 @@ namespace NorroVio
             _FromDAL.StartExclusiveDataOperation();
             _ToDAL.StartExclusiveDataOperation();
 
-            foreach (XmlElement xmlTable in _xmlSchema.SelectNodes("/db/table"))
+            try
             {
-                CopyTable(xmlTable.GetAttribute("name"));
+                foreach (XmlElement xmlTable in _xmlSchema.SelectNodes("/db/table"))
+                {
+                    CopyTable(xmlTable.GetAttribute("name"));
+                }
             }
-
-            _FromDAL.EndExclusiveDataOperation();
-            _ToDAL.EndExclusiveDataOperation();
+            finally
+            {
+                _FromDAL.EndExclusiveDataOperation();
+                _ToDAL.EndExclusiveDataOperation();
+            }
         }
 
         public void CopyOneTable(string pTableName)
         {
             _FromDAL.StartExclusiveDataOperation();
             _ToDAL.StartExclusiveDataOperation();
-            CopyTable(pTableName);
-            _FromDAL.EndExclusiveDataOperation();
-            _ToDAL.EndExclusiveDataOperation();
+            try
+            {
+                CopyTable(pTableName);
+            }
+            finally
+            {
+                _FromDAL.EndExclusiveDataOperation();
+                _ToDAL.EndExclusiveDataOperation();
+            }
         }
 
         private void CopyTable(string pTableName)
@@ -601,10 +612,6 @@ namespace NorroVio
                                 OnTableCopyProgress(this, new TableCopyProgressEventArgs(pTableName, 0, 1));
                             }
                                                         
-                            // purge destination table
-                            toCmd.CommandText = "DELETE FROM " + pTableName;
-                            toCmd.ExecuteNonQuery();
-
                             // get row count
                             fromCmd.CommandText = "SELECT COUNT(*) FROM " + pTableName;
                             int iRows = fromCmd.ExecuteScalarInt32();
@@ -631,6 +638,10 @@ namespace NorroVio
 
                             // transaction
                             toCmd.CommandText = _ToDAL.GetBeginTransactionCommand();
+                            toCmd.ExecuteNonQuery();
+
+                            // purge destination table inside the transaction, so a failed copy keeps its rows
+                            toCmd.CommandText = "DELETE FROM " + pTableName;
                             toCmd.ExecuteNonQuery();
 
                             toCmd.CommandText = string.Format("INSERT INTO {0} ({1}) VALUES({2})",

@@ -71,8 +71,20 @@ public class DalTests
                 Assert.Equal("bolt", cmd.ExecuteScalarString());
             }
         }
-        Assert.NotEqual("", dal.UpdateDatabase("<db><table name='bad'><field name='x' type='int'/><field name='x' type='int'/></table></db>"));
+        Assert.NotEqual("", dal.UpdateDatabase(Bad));
+
+        using (DALConnection c = dal.ConnectDB())
+        {
+            c.QuickExec("CREATE TABLE pairs (a INTEGER, b INTEGER, c TEXT, PRIMARY KEY (a, b))");
+            dal.DropField("pairs", "c", c);
+            Assert.False(dal.FieldExists("pairs", "c", c));
+            c.QuickExec("INSERT INTO pairs (a, b) VALUES(1, 2)");
+            c.QuickExec("INSERT INTO pairs (a, b) VALUES(1, 3)");
+            Assert.ThrowsAny<Exception>(() => c.QuickExec("INSERT INTO pairs (a, b) VALUES(1, 2)"));
+        }
     }
+
+    const string Bad = "<db><table name='bad'><field name='x' type='int'/><field name='x' type='int'/></table></db>";
 
     [Fact]
     public void TopAndLimitAreRewrittenInSubqueriesToo()
@@ -151,7 +163,8 @@ public class DalTests
             c.QuickExec("INSERT INTO parts (cName) VALUES('b')");
         }
         DALImportExport ie = new DALImportExport(from, to, Part.Schema);
-        ie.UpdateToWithSchema();
+        Assert.Equal("", ie.UpdateToWithSchema());
+        Assert.NotEqual("", new DALImportExport(from, to, Bad).UpdateToWithSchema());
         List<string> progress = new List<string>();
         ie.OnTableCopyProgress += (s, e) => progress.Add(e.strTableName);
         Assert.Equal(2, ie.CountRowsForAllTables());
@@ -167,6 +180,19 @@ public class DalTests
             Assert.Equal(1, cmd.ExecuteScalarInt32());
         }
         Assert.Throws<Exception>(() => ie.CopyOneTable("nothing"));
+
+        DAL_SQLite strict = NewDB(Part.Schema.Replace("type='decimal' null='true'", "type='decimal'"));
+        using (DALConnection c = strict.ConnectDB()) c.QuickExec("INSERT INTO parts (cName, nPrice) VALUES('kept', 1)");
+        int ended = 0;
+        strict.AfterExclusiveDataOperation += (s, e) => ended++;
+        Assert.ThrowsAny<Exception>(() => new DALImportExport(from, strict, Part.Schema).CopyOneTable("parts"));
+        Assert.Equal(1, ended);
+        using (DALConnection c = strict.ConnectDB())
+        using (DALCommand cmd = c.CreateCommand())
+        {
+            cmd.CommandText = "SELECT cName FROM parts";
+            Assert.Equal("kept", cmd.ExecuteScalarString());
+        }
     }
 
     [Fact]
