@@ -279,7 +279,7 @@ namespace PelviTra
 				else
 				{
 					// The largest unit that divides evenly is chosen. For example, 7200 shows as 2
-					// Hours, 90 shows as 90 Seconds, and 120 shows as 2 Minutes.
+					// Hours, 90 shows as 90 Seconds, 120 shows as 2 Minutes, and 0 shows as 0 Hours.
 					TimeSpan ts = new TimeSpan(0, 0, timeVal);
 					// Any leftover seconds force the Seconds unit, so no time is lost by rounding
 					// to minutes or hours.
@@ -293,7 +293,7 @@ namespace PelviTra
 						pSpinBox.Value = (int)ts.TotalMinutes;
 						pComboBox.SelectedIndex = pComboBox.Properties.Items.IndexOf(new DropdownItem("", (int)DropdownTimeOption.Minutes));
 					}
-					else if (ts.TotalHours > 0)
+					else if (ts.TotalHours >= 0)
 					{
 						pSpinBox.Value = (int)ts.TotalHours;
 						pComboBox.SelectedIndex = pComboBox.Properties.Items.IndexOf(new DropdownItem("", (int)DropdownTimeOption.Hours));

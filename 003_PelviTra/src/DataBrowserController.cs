@@ -97,6 +97,7 @@ namespace PelviTra
             DataBrowser<L, T> frmDataBrowser = (DataBrowser<L, T>)dbConstructor.Invoke(new object[] { });
             frmDataBrowser.Controller = this;
             frmDataBrowser.ShowDialog();
+            frmDataBrowser.Dispose();
         }
         public virtual void UpdateList()
         { }
@@ -140,7 +141,7 @@ namespace PelviTra
                         _ItemList[_ItemList.IndexOf((T)pItem)] = (T)dialog.DataItem;
                 }
             }
-
+            dialog.Dispose();
         }
 
         /// <summary>

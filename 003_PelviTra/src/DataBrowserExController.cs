@@ -220,7 +220,10 @@ namespace PelviTra
 			// form exists at a time. With it off, Show returns at once and each call opens another
 			// form.
 			if (Settings.ModalEditForms)
+			{
 				ef.ShowDialog();
+				ef.Dispose();
+			}
 			else
 				ef.Show();
 		}
@@ -321,6 +324,7 @@ namespace PelviTra
 		{
 			DataBrowserEx dbe = CreatePositionAndSizeDataBrowser();
 			dbe.ShowDialog();
+			dbe.Dispose();
 		}
 
 		/// <summary>

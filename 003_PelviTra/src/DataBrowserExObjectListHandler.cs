@@ -33,8 +33,11 @@ namespace PelviTra
 		/// <param name="pGDP">the filtering and searching parameters to use</param>
 		protected virtual void FilterItemsFromList(List<T> pList, GetDataParams pGDP)
 		{
-			// SearchFieldName must name a public property of T. If it does not, GetProperty
-			// returns null and the next line throws.
+			// An empty SearchFieldName (no search chosen) keeps every item. Any other name must
+			// name a public property of T. If it does not, GetProperty returns null and the next
+			// line throws.
+			if (pGDP.SearchFieldName.Length == 0)
+				return;
 			PropertyInfo fieldPI = typeof(T).GetProperty(pGDP.SearchFieldName);
 			// The date range includes both end days in full. For example, a start of 1 March and
 			// an end of 3 March keep items up to 3 March 23:59:59.999, because the end is moved to

@@ -33,6 +33,8 @@ namespace PelviTra {
         e.Graphics.DrawString(e.CellText, SystemFonts.DefaultFont, SystemBrushes.ControlText, loStringBounds, e.Appearance.GetStringFormat());
       }
 
+      format.Dispose();
+
       // Without this, the default drawing would paint over the custom cell.
       e.Handled = true;
     }

@@ -140,6 +140,7 @@ public class BrowserTests
         Assert.Equal(new[] { "Gamma" }, byText.Rows.Cast<System.Data.DataRow>().Select(r => r["Name"]));
         Assert.Equal(ThingExController.List[2].ID, byText.Rows[0]["ID"]);
         Assert.Equal(3, h.GetDataTable(ThingExController.List, new GetDataParams { SearchFieldName = "Name" }).Rows.Count);
+        Assert.Equal(3, h.GetDataTable(ThingExController.List, new GetDataParams()).Rows.Count);
 
         var byDate = h.GetDataTable(ThingExController.List, new GetDataParams { SearchFieldName = "When", SearchFieldDatetimeStart = new DateTime(2026, 4, 30), SearchFieldDatetimeEnd = new DateTime(2026, 5, 1) });
         Assert.Equal(new[] { "Alpha" }, byDate.Rows.Cast<System.Data.DataRow>().Select(r => r["Name"]));
