@@ -372,15 +372,17 @@ namespace QuaveVik
                   LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - Iterating event log entries");
 
                   EventLogReader reader = new EventLogReader(query);
-                  for (EventLogRecord entry = (EventLogRecord)reader.ReadEvent(); entry != null && !(entry.TimeCreated <= dateBack); entry = (EventLogRecord)reader.ReadEvent())
+                  EventLogRecord record;
+                  for (record = (EventLogRecord)reader.ReadEvent(); record != null && !(record.TimeCreated <= dateBack); record = (EventLogRecord)reader.ReadEvent())
                   {
-                    if (listStrings.Contains(entry.ProviderName) == false)
+                    if (listStrings.Contains(record.ProviderName) == false)
                     {
-                      LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - source found using aggressive detection:{0}", entry.ProviderName);
-                      listStrings.Add(entry.ProviderName);
+                      LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - source found using aggressive detection:{0}", record.ProviderName);
+                      listStrings.Add(record.ProviderName);
                     }
-                    entry.Dispose();
+                    record.Dispose();
                   } //for each event log entry
+                  if (record != null) record.Dispose();
                   LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - done iterating event log entries");
                   reader.Dispose();
                   session.Dispose();
