@@ -112,7 +112,7 @@ namespace NorroVio
                     }
                 }
             }
-            return (T)null;
+            return null;
         }
 
         protected void CoreDelete(string pTableName, string pKeyFieldName, int pKeyFieldValue)
@@ -196,21 +196,18 @@ namespace NorroVio
             }
 
             int iRow = -1;
-            Dictionary<string, PropertyInfo> Works = new Dictionary<string, PropertyInfo>();
+            Dictionary<string, PropertyInfo> PropertiesByName = new Dictionary<string, PropertyInfo>();
             if (this.Count > 0)
             {
-                T d0 = this[0];
                 // Property lookup is taken from the first item's runtime type, so every
                 // non-"object" column must name a property of that type.
-                PropertyInfo[] props = d0.GetType().GetProperties();
-                foreach (PropertyInfo p in props)
+                foreach (PropertyInfo p in this[0].GetType().GetProperties())
                 {
-                    Works.Add(p.Name, p);
+                    PropertiesByName.Add(p.Name, p);
                 }
             }
             foreach (DataEditableItem dei in this)
             {
-                Type t = dei.GetType();
                 if (Rows.ContainsKey(dei.KeyValue))
                 {
                     DataRow dr = Rows[dei.KeyValue];
@@ -224,7 +221,7 @@ namespace NorroVio
                         }
                         else
                         {
-                            dr[dc] = Works[dc.ColumnName].GetValue(dei, null);
+                            dr[dc] = PropertiesByName[dc.ColumnName].GetValue(dei, null);
                         }
                     }
                 }
@@ -239,7 +236,7 @@ namespace NorroVio
                         }
                         else
                         {
-                            ar.Add(Works[dc.ColumnName].GetValue(dei, null));
+                            ar.Add(PropertiesByName[dc.ColumnName].GetValue(dei, null));
                         }
                     }
                     DataRow dr = pTable.NewRow();

@@ -28,44 +28,43 @@ namespace NorroVio
                     }
                     else
                     {
-                        double input;
+                        double max;
 
                         if (this.Light <= 0.5)
                         {
-                            input = this.Light * (1d + this.Sat);
+                            max = this.Light * (1d + this.Sat);
                         }
                         else
                         {
-                            input = this.Light + this.Sat - this.Light * this.Sat;
+                            max = this.Light + this.Sat - this.Light * this.Sat;
                         }
                         
-                        double input2 = 2 * this.Light - input;
+                        double min = 2 * this.Light - max;
 
                         // Red, green and blue sample the hue shifted by +1/3, 0 and -1/3, wrapped
                         // into 0..1 below.
-                        double[] t3 = new double[] { Hue + 0.3333333333333333d, Hue, Hue - 0.3333333333333333d };
-                        double[] clr = new double[] { 0, 0, 0 };
-                        double[] t3rgd = clr;
+                        double[] channelHue = new double[] { Hue + 1d / 3, Hue, Hue - 1d / 3 };
+                        double[] rgb = new double[] { 0, 0, 0 };
 
                         for (int i = 0; i < 3; i++)
                         {
-                            if (t3[i] < 0)
-                                t3[i] += 1  ;
-                            if (t3[i] > 1)
-                                t3[i] -= 1;
+                            if (channelHue[i] < 0)
+                                channelHue[i] += 1  ;
+                            if (channelHue[i] > 1)
+                                channelHue[i] -= 1;
 
-                            if (6 * t3[i] < 1)
-                                t3rgd[i] = input2 + (input - input2) * t3[i] * 6;
-                            else if (2 * t3[i] < 1)
-                                t3rgd[i] = input;
-                            else if (3 * t3[i] < 2)
-                                t3rgd[i] = input2 + (input - input2) * (0.6666666666666666d - t3[i]) * 6;
+                            if (6 * channelHue[i] < 1)
+                                rgb[i] = min + (max - min) * channelHue[i] * 6;
+                            else if (2 * channelHue[i] < 1)
+                                rgb[i] = max;
+                            else if (3 * channelHue[i] < 2)
+                                rgb[i] = min + (max - min) * (2d / 3 - channelHue[i]) * 6;
                             else
-                                t3rgd[i] = input2;
+                                rgb[i] = min;
                         }
-                        r = t3rgd[0];
-                        g = t3rgd[1];
-                        b = t3rgd[2];
+                        r = rgb[0];
+                        g = rgb[1];
+                        b = rgb[2];
                     }
                 }
                 // Min(255) guards against values above 1, e.g. after ModifyBrightness scales Light

@@ -126,17 +126,17 @@ namespace NorroVio
                     // Drops whole lines from the start until at least the new row's character
                     // count has been removed; line breaks are not counted, so slightly more is
                     // kept.
-                    int iLotsTruncated = 0;
+                    int iCharsTruncated = 0;
                     string line;
                     while ((line = r.ReadLine()) != null)
                     {
-                        if (iLotsTruncated >= iLengthNeeded)
+                        if (iCharsTruncated >= iLengthNeeded)
                         {
                             w.WriteLine(line);
                         }
                         else
                         {
-                            iLotsTruncated += line.Length;
+                            iCharsTruncated += line.Length;
                         }
                     }
                     w.Flush();
