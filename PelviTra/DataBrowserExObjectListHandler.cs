@@ -78,9 +78,8 @@ namespace PelviTra
 			// Filtering works on a copy, so the caller's list keeps all its items.
 			List<T> filterList = new List<T>(pList);
 			FilterItemsFromList(filterList, pGDP);
-			foreach (T t in filterList)
+			foreach (T obj in filterList)
 			{
-				T obj = t;
 				DataRow dr = dt.NewRow();
 				foreach (DataBrowserEx.DataBrowserExField bef in _Controller.Fields)
 					dr[bef.FieldName] = typeof(T).GetProperty(bef.FieldName).GetValue(obj, null);

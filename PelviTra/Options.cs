@@ -213,7 +213,7 @@ namespace PelviTra {
 				case OptionSetting.SettingType.Int:
 					// The stored value is the selected position, so reordering the radio items
 					// changes what a saved number means.
-					if(pSave) App.Settings.SetSetting(pSetting.SettingName, Convert.ToInt32(tempControl.SelectedIndex));
+					if(pSave) App.Settings.SetSetting(pSetting.SettingName, tempControl.SelectedIndex);
 					else tempControl.SelectedIndex = App.Settings.GetSettingInt(pSetting.SettingName);
 					break;
 				default:
@@ -285,7 +285,7 @@ namespace PelviTra {
 
 				switch(pSetting.settingType) {
 					case OptionSetting.SettingType.Int:
-						App.Settings.SetSetting(pSetting.SettingName, Convert.ToInt32(((DropdownItem)tempControl.SelectedItem).Value));
+						App.Settings.SetSetting(pSetting.SettingName, ((DropdownItem)tempControl.SelectedItem).Value);
 						break;
 					case OptionSetting.SettingType.String:
 						App.Settings.SetSetting(pSetting.SettingName, ((DropdownStringItem)tempControl.SelectedItem).Value);

@@ -23,8 +23,6 @@ namespace PelviTra {
       e.Graphics.FillRectangle(SystemBrushes.Window, e.Bounds);
 
       Rectangle loStringBounds = e.EditViewInfo.ContentRect;
-      StringFormat format = new StringFormat();
-      format.LineAlignment = StringAlignment.Center;
 
       if(e.Node == loTree.FocusedNode) {
         e.Graphics.FillRectangle(SystemBrushes.Highlight, loStringBounds);
@@ -32,8 +30,6 @@ namespace PelviTra {
       } else {
         e.Graphics.DrawString(e.CellText, SystemFonts.DefaultFont, SystemBrushes.ControlText, loStringBounds, e.Appearance.GetStringFormat());
       }
-
-      format.Dispose();
 
       // Without this, the default drawing would paint over the custom cell.
       e.Handled = true;
