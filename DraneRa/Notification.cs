@@ -29,7 +29,7 @@ namespace DraneRa
                 _Type = (NotificationType) dr.GetInt32("iType");
                 _bLimit = dr.GetBoolean("bLimit");
                 _iLimitValue = dr.GetInt32("iLimitValue");
-                _LimitMeasure = (int) dr.GetInt32("iLimitMeasure");
+                _LimitMeasure = dr.GetInt32("iLimitMeasure");
                 _iVal1 = dr.GetInt32("iVal1");
                 _iVal2 = dr.GetInt32("iVal2");
                 _nVal1 = dr.GetDecimal("nVal1");
@@ -275,7 +275,7 @@ namespace DraneRa
 
         public static Notification GetByID(int pID)
         {
-            return (Notification)GetByIDCore<Notification>(LorsarixApp.GetInstance(null).db, "Notifications", pID);
+            return GetByIDCore<Notification>(LorsarixApp.GetInstance(null).db, "Notifications", pID);
         }
         #region Member Data
 
