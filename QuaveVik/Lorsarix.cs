@@ -33,8 +33,7 @@ namespace QuaveVik
 
             // The handler is attached before the engine starts so exceptions on engine or worker
             // threads reach both logs. It only logs and does not keep the process alive.
-            AppDomain theCurrentDomain = System.AppDomain.CurrentDomain;
-            theCurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
 
             //
             // Check to see if another instance already exists

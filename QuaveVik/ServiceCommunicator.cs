@@ -26,7 +26,7 @@ namespace QuaveVik
 
       // Get .NET Remoting to set a port for our use; the GUI runs on this machine, so remote requests are refused
       System.Collections.IDictionary properties = new System.Collections.Hashtable();
-      properties["port"] = ((LorsarixApp)LorsarixApp.GetInstance()).ral.GetIntValue("Service TCP Port", 12344);
+      properties["port"] = LorsarixApp.GetInstance().ral.GetIntValue("Service TCP Port", 12344);
       properties["rejectRemoteRequests"] = true;
       TcpChannel channel = new TcpChannel(properties, null, null);
       ChannelServices.RegisterChannel(channel, false);
@@ -138,7 +138,7 @@ namespace QuaveVik
 
     public List<ServiceEntry> GetServiceList(string pMachineName, int pPasswordID)
     {
-      List<ServiceEntry> listStrings = new List<ServiceEntry>();
+      List<ServiceEntry> listServices = new List<ServiceEntry>();
 
       using (WNetImpersonator impersonate = new WNetImpersonator())
       {
@@ -152,12 +152,12 @@ namespace QuaveVik
         ServiceController[] services = ServiceController.GetServices(pMachineName.Trim().Length > 0 ? pMachineName : ".");
         foreach (ServiceController service in services)
         {
-          listStrings.Add(new ServiceEntry(service.ServiceName, service.DisplayName, service.Status));
+          listServices.Add(new ServiceEntry(service.ServiceName, service.DisplayName, service.Status));
         }
 
         impersonate.UnLock();
       }
-      return listStrings;
+      return listServices;
     }
 
     public List<ProcessInfo> GetProcessList(string pMachineName, int pPasswordID)
@@ -196,7 +196,7 @@ namespace QuaveVik
                 {
                   if (Convert.ToInt32(privateBytes["IDProcess"]) == Convert.ToInt32(proc["ProcessId"]))
                   {
-                    listProcesses.Add(new ProcessInfo((string)proc["Name"], (string)proc["CommandLine"], (Int64)Convert.ToInt64(privateBytes["PrivateBytes"]), 0));
+                    listProcesses.Add(new ProcessInfo((string)proc["Name"], (string)proc["CommandLine"], Convert.ToInt64(privateBytes["PrivateBytes"]), 0));
                     break;
                   }
                 } //for each PrivateBytes returned
@@ -269,8 +269,7 @@ namespace QuaveVik
               break;
             case EventLogTester.EventLogMethod.Pre_Vista:
 
-              EventLog[] logs;
-              logs = EventLog.GetEventLogs(pMachineName.Trim().Length > 0 ? pMachineName : ".");
+              EventLog[] logs = EventLog.GetEventLogs(pMachineName.Trim().Length > 0 ? pMachineName : ".");
               foreach (EventLog log in logs)
               {
                 listStrings.Add(log.Log);
@@ -394,11 +393,11 @@ namespace QuaveVik
 
                   using (EventLog log = new EventLog(pEventLog, pMachineName.Length > 0 ? pMachineName : "."))
                   {
-                    EventLogEntryCollection enumerator = log.Entries;
+                    EventLogEntryCollection entries = log.Entries;
                     LorsarixLog.Write("ServiceCommunicator.GetEventLogSources() - Iterating event log entries");
-                    for (int i = enumerator.Count - 1; i >= 0; i--)
+                    for (int i = entries.Count - 1; i >= 0; i--)
                     {
-                      EventLogEntry entry = enumerator[i];
+                      EventLogEntry entry = entries[i];
                       if (entry.TimeWritten > dateBack)
                       {
                         if (listStrings.Contains(entry.Source) == false)
@@ -457,7 +456,7 @@ namespace QuaveVik
             com.CommandText = "SELECT iID FROM LorsarixTestConnection WHERE cName='Test 1'";
             if (1 != com.ExecuteScalarInt32())
             {
-              errorMessage += string.Format("Identity test failed") ;
+              errorMessage += "Identity test failed";
             }
 
             com.CommandText = "DROP TABLE LorsarixTestConnection";
